@@ -34,5 +34,6 @@ public class AcceleratorGun : Gun
     {
         if (m_bullet == null)
             return;
+        m_bullet.transform.SetParent(null);
     }
 }

@@ -66,9 +66,7 @@ public class ExplosiveBarrel : MonoBehaviourPun, IDamageable
             r.AddExplosionForce(fExplosionForce, transform.position, fExplosionRadius, 1f, ForceMode.Impulse);
         }
 
-        // An integer Random.Range of -1 to 1 gives only -1 or 0, so the sideways kick only ever
-        // goes toward negative x and z.
-        GetComponent<Rigidbody>().AddForce(new Vector3(Random.Range(-1, 1), 1, Random.Range(-1, 1)) * fExplosionForce * 3, ForceMode.Impulse);
+        GetComponent<Rigidbody>().AddForce(new Vector3(Random.Range(-1f, 1f), 1, Random.Range(-1f, 1f)) * fExplosionForce * 3, ForceMode.Impulse);
 
 
         // The barrel stays visible for one second so the launch and effect can play before it is

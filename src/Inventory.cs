@@ -45,6 +45,7 @@ public class Inventory : MonoBehaviourPun
                 lstItems[m_nPreviousItem].itemGameObject.SetActive(false);
 
             m_nPreviousItem = m_nCurrentItem;
+            highlight.position = arrInventoryImages[m_nCurrentItem].transform.position;
 
             // Only the owning client publishes the index, as the "itemIndex" player property, so
             // other clients can follow the switch.

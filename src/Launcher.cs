@@ -89,10 +89,6 @@ public class Launcher : MonoBehaviourPunCallbacks
 
         PhotonNetwork.JoinRoom(info.Name);
         MenuManager.Instance.OpenMenu("loading_menu");
-
-        // This runs before the join has completed, so OnMasterClientSwitched updates the button
-        // again later.
-        startGameButton.SetActive(PhotonNetwork.IsMasterClient);
     }
 
     public override void OnMasterClientSwitched(Player newMasterClient)
@@ -103,6 +99,7 @@ public class Launcher : MonoBehaviourPunCallbacks
     public override void OnJoinedRoom()
     {
         roomNameText.text = PhotonNetwork.CurrentRoom.Name;
+        startGameButton.SetActive(PhotonNetwork.IsMasterClient);
 
         MenuManager.Instance.OpenMenu("room_menu");
 

@@ -11,6 +11,7 @@ public class NameTag : MonoBehaviourPun
     {
         // Camera.main is read once in Awake, so a camera changed later will not be followed.
         mainCam = Camera.main.transform;
+        text.text = photonView.Owner.NickName;
     }
 
     void Update()

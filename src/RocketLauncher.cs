@@ -10,6 +10,13 @@ public class RocketLauncher : Gun
     void Start()
     {
         m_nBullets = ((GunInfo)itemInfo).nMagSize;
+
+        m_nFireSoundClip = PlayerController.instance.RegisterSound(((GunInfo)itemInfo).fireSound);
+    }
+
+    public override void Use()
+    {
+        PlayerController.instance.PlaySound(m_nFireSoundClip);
     }
 
     public override void UseRPC()
