@@ -25,7 +25,7 @@ public class Object
         return bNullA || bNullB ? bNullA == bNullB : ReferenceEquals(a, b);
     }
     public static bool operator !=(Object a, Object b) => !(a == b);
-    public override string ToString() => name;
+    public override string ToString() => name ?? GetType().Name;
 
     public static GameObject Instantiate(GameObject original, Transform parent = null) => Wake(Copy(original, parent));
 
