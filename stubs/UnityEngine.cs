@@ -310,7 +310,6 @@ public struct LayerMask
 
 public static class Time
 {
-    public static float time => (float)Engine.s_dTime;
     public static float deltaTime => 0.02f;
     public static float fixedDeltaTime => 0.02f;
 }
