@@ -105,7 +105,9 @@ namespace Photon.Pun
             Engine.Later(s_dispatcher, 0.01f, () =>
             {
                 arrive?.Invoke();
-                s_lstTargets.ToList().Where(s_lstTargets.Contains).ToList().ForEach(callback);
+                foreach (MonoBehaviourPunCallbacks target in s_lstTargets.ToList())
+                    if (s_lstTargets.Contains(target))
+                        callback(target);
             });
             return true;
         }
