@@ -80,7 +80,7 @@ public static class Scenes
 
         GameObject explosion = Make("Explosion", bActive: false), starBullet = Make("StarBullet", bActive: false);
         explosion.AddComponent<DestroyAfterSeconds>().fTime = 1;
-        starBullet.AddComponent<StarBullet>();
+        starBullet.AddComponent<StarBullet>().touchMask = 1;
         Star star = Make("Star", bActive: false).AddComponent<Star>();
         star.bulletPrefab = starBullet;
         star.explosionPrefab = explosion;

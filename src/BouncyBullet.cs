@@ -27,9 +27,7 @@ public class BouncyBullet : MonoBehaviour
         if (!m_bStarted)
             return;
 
-        // This cast has unlimited length, so anything damageable ahead of the bullet along its
-        // path takes damage every physics step.
-        RaycastHit[] hit = Physics.SphereCastAll(transform.position, 0.1f, transform.forward);
+        RaycastHit[] hit = Physics.SphereCastAll(transform.position, 0.1f, transform.forward, fSpeed);
         if (hit != null)
         {
             foreach (RaycastHit r in hit)
@@ -41,6 +39,7 @@ public class BouncyBullet : MonoBehaviour
         }
 
         RaycastHit hitInfo;
+        m_vecHitPos = transform.position + transform.forward * fSpeed;
         if (Physics.Raycast(transform.position, transform.forward, out hitInfo))
         {
             // The target point sits 0.1 units short of the surface along the line of travel.

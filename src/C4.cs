@@ -20,7 +20,8 @@ public class C4 : MonoBehaviourPun
 
     public void Detonate()
     {
-        // Every client runs the detonation, each one applying its own damage and forces.
+        // Every client runs the detonation and its forces; the owner alone sends damage and
+        // removes the charge.
         photonView.RPC("RPC_Detonate", RpcTarget.All);
     }
 
@@ -48,14 +49,15 @@ public class C4 : MonoBehaviourPun
         foreach (Rigidbody r in uniqueRbs)
         {
             IDamageable dmgable;
-            if (r.TryGetComponent(out dmgable))
+            if (photonView.IsMine && r.TryGetComponent(out dmgable))
                 dmgable.TakeDamage(nDamage);
 
             // An upward modifier of 1 lifts bodies as they are pushed away from the blast.
             r.AddExplosionForce(fExplosionForce, transform.position, fExplosionRadius, 1f, ForceMode.Impulse);
         }
 
-        PhotonNetwork.Destroy(gameObject);
+        if (photonView.IsMine)
+            PhotonNetwork.Destroy(gameObject);
     }
 
     void OnCollisionEnter(Collision collision)

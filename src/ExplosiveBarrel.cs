@@ -28,9 +28,7 @@ public class ExplosiveBarrel : MonoBehaviourPun, IDamageable
     public void RPC_TakeDamage(int nDamage)
     {     
         nHealth -= nDamage;
-        // The flag is only set inside Explode, so hits already sent before it can trigger the
-        // explosion more than once.
-        if (nHealth <= 0)
+        if (nHealth <= 0 && !m_bIsExploded)
         {
             Explode();
         }
@@ -60,7 +58,7 @@ public class ExplosiveBarrel : MonoBehaviourPun, IDamageable
         foreach(Rigidbody r in uniqueRbs)
         {
             IDamageable dmgable;
-            if (r.TryGetComponent(out dmgable))
+            if (photonView.IsMine && r.TryGetComponent(out dmgable))
                 dmgable.TakeDamage(Random.Range(nMinDamage, nMaxDamage));
 
             r.AddExplosionForce(fExplosionForce, transform.position, fExplosionRadius, 1f, ForceMode.Impulse);
@@ -76,6 +74,7 @@ public class ExplosiveBarrel : MonoBehaviourPun, IDamageable
 
     void DestroySelf()
     {
-        PhotonNetwork.Destroy(gameObject);
+        if (photonView.IsMine)
+            PhotonNetwork.Destroy(gameObject);
     }
 }

@@ -21,11 +21,11 @@ public class FixedTouchField : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 	void Update()
     {
 		if (Pressed) {
-			// The pointer id is used as an index into the current touches; if it falls outside
-			// that range, the mouse position is used instead.
-			if (PointerId >= 0 && PointerId < Input.touches.Length) {
-				TouchDist = Input.touches[PointerId].position - PointerOld;
-				PointerOld = Input.touches[PointerId].position;
+			// The touch whose finger id is the pointer id is read; with none, the mouse position is used.
+			int nTouch = System.Array.FindIndex(Input.touches, t => t.fingerId == PointerId);
+			if (nTouch >= 0) {
+				TouchDist = Input.touches[nTouch].position - PointerOld;
+				PointerOld = Input.touches[nTouch].position;
 			} else {
 				TouchDist = new Vector2(Input.mousePosition.x, Input.mousePosition.y) - PointerOld;
 				PointerOld = Input.mousePosition;

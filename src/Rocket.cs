@@ -18,9 +18,8 @@ public class Rocket : MonoBehaviour
 
     void FixedUpdate()
     {
-        // Because this is a velocity change applied every physics step, the rocket keeps speeding
-        // up along its local up axis.
-        m_rb.AddRelativeForce(Vector3.up * fSpeed, ForceMode.VelocityChange);
+        // The rocket flies at fSpeed along its local up axis.
+        m_rb.velocity = transform.rotation * Vector3.up * fSpeed;
     }
 
     void OnCollisionEnter(Collision collision)

@@ -9,10 +9,8 @@ public class StarBullet : MonoBehaviour
 
     void FixedUpdate()
     {
-        // SphereCastAll returns an empty array rather than null, so the bullet is destroyed after
-        // its first physics step whether or not it hit anything.
-        RaycastHit[] hit = Physics.SphereCastAll(transform.position, fRadius, transform.forward);
-        if (hit != null)
+        RaycastHit[] hit = Physics.SphereCastAll(transform.position, fRadius, transform.forward, fSpeed * Time.deltaTime, touchMask);
+        if (hit.Length > 0)
         {
             foreach (RaycastHit r in hit)
             {

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine;
 
-public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+public enum ForceMode { Impulse }
 public struct RaycastHit { public Vector3 point; public float distance; public Collider collider; }
 public class Collision { public Collider collider; }
 public class Collider : Component { public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>(); }
@@ -26,11 +26,9 @@ public class Rigidbody : Component
     public bool useGravity = true, isKinematic;
     internal List<BoxCollider> m_lstContacts = new List<BoxCollider>();
 
-    public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) => velocity += mode == ForceMode.Force ? force / mass * Time.fixedDeltaTime
-        : mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : mode == ForceMode.Impulse ? force / mass : force;
-    public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.rotation * force, mode);
+    public void AddForce(Vector3 force, ForceMode mode) => velocity += force / mass;
 
-    public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode = ForceMode.Force)
+    public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier, ForceMode mode)
     {
         float fDistance = Vector3.Distance(transform.position, explosionPosition);
         if (fDistance <= explosionRadius)
@@ -52,12 +50,12 @@ public static class Physics
         return hitInfo.collider != null;
     }
 
-    public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction)
+    public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = -1)
     {
         Vector3 vecRadius = new Vector3(radius, radius, radius);
         List<RaycastHit> lstHits = new List<RaycastHit>();
         foreach (BoxCollider c in Engine.Live<BoxCollider>())
-            if (Enter(origin, direction, c.min - vecRadius, c.max + vecRadius, out float fIn, out _))
+            if ((layerMask & 1 << c.gameObject.layer) != 0 && Enter(origin, direction, c.min - vecRadius, c.max + vecRadius, out float fIn, out _) && fIn <= maxDistance)
                 lstHits.Add(Hit(c, origin, direction, Math.Max(fIn, 0)));
         return lstHits.ToArray();
     }

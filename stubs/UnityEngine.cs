@@ -357,7 +357,7 @@ public static class Engine
     internal static void Later(Object owner, float fSeconds, Action act) => s_lstLater.Add((s_dTime + fSeconds, owner, act));
 }
 
-public struct Touch { public Vector2 position; }
+public struct Touch { public int fingerId; public Vector2 position; }
 
 public static class Input
 {

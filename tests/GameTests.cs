@@ -206,6 +206,10 @@ public class ArenaTests : SceneTests
         field.OnPointerUp(null);
         Engine.Step(2);
         Assert.Equal(vecLook, Obj("PlayerCam").transform.forward);
+        field.OnPointerDown(new PointerEventData { pointerId = 1 });
+        Input.touches = new[] { new Touch { fingerId = 1 } };
+        Engine.Step();
+        Assert.Equal(default, field.TouchDist);
     }
 
     [Fact]
@@ -265,7 +269,8 @@ public class ArenaTests : SceneTests
         m_inventory.EquipItem(3);
         Fire();
         Engine.Step();
-        Assert.True(Obj("Rocket(Clone)").transform.position.z > 1);
+        Engine.Step(5);
+        Assert.Equal(10, Velocity("Rocket(Clone)").z, 3);
         Assert.True(StepUntil(() => Count("Rocket(Clone)") == 0));
         Assert.True(Barrel(1).nHealth <= 0 && Velocity("Barrel2").magnitude > 0);
     }
@@ -291,15 +296,16 @@ public class ArenaTests : SceneTests
     public void BouncyBulletBecomesAStarThatBurstsIntoStarBullets()
     {
         Object.Instantiate(Obj("StarBullet"), new Vector3(0, 1, 5), Quaternion.identity);
+        Object.Instantiate(Obj("StarBullet"), new Vector3(0, 1, 9.2f), Quaternion.identity);
         Engine.Step();
-        Assert.Equal(new[] { 15, 0 }, new[] { Barrel(1).nHealth, Count("StarBullet(Clone)") });
+        Assert.Equal(new[] { 15, 1 }, new[] { Barrel(1).nHealth, Count("StarBullet(Clone)") });
+        Object.Destroy(Obj("StarBullet(Clone)"));
         Object.Instantiate(Obj("BouncyBullet"), new Vector3(0, 1, 5), Quaternion.identity);
+        GameObject up = Object.Instantiate(Obj("BouncyBullet"), new Vector3(0, 1, 5), Quaternion.Euler(-90, 0, 0));
         Assert.True(StepUntil(() => Count("Star(Clone)") == 1));
-        Assert.True(Obj("Star(Clone)").transform.position.z > 9.2f && Barrel(1).nHealth < 15);
+        Assert.True(Obj("Star(Clone)").transform.position.z > 9.2f && Barrel(1).nHealth < 15 && up.transform.position.y > 1);
         Assert.True(StepUntil(() => Count("StarBullet(Clone)") == 3));
         Assert.Equal(new[] { 0, 1 }, new[] { Count("Star(Clone)"), Count("Explosion(Clone)") });
-        Engine.Step();
-        Assert.Equal(0, Count("StarBullet(Clone)"));
     }
 
     [Fact]
@@ -333,7 +339,7 @@ public class ArenaTests : SceneTests
         barrel.TakeDamage(5);
         Assert.Equal(new[] { 15, 0 }, new[] { barrel.nHealth, barrel.transform.childCount });
         barrel.TakeDamage(15);
-        barrel.TakeDamage(15);
+        barrel.RPC_TakeDamage(15);
         Assert.Equal(1, barrel.transform.childCount);
         Assert.InRange(Barrel(2).nHealth, 926, 975);
         Assert.True(Velocity("Barrel2").z > 0 && Velocity("Barrel1").y > 0);
