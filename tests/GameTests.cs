@@ -268,8 +268,7 @@ public class ArenaTests : SceneTests
     {
         m_inventory.EquipItem(3);
         Fire();
-        Engine.Step();
-        Engine.Step(5);
+        Engine.Step(6);
         Assert.Equal(10, Velocity("Rocket(Clone)").z, 3);
         Assert.True(StepUntil(() => Count("Rocket(Clone)") == 0));
         Assert.True(Barrel(1).nHealth <= 0 && Velocity("Barrel2").magnitude > 0);
