@@ -66,11 +66,11 @@ public class Inventory : MonoBehaviourPun
         // slot unchanged.
         for (int i = 0; i < lstItems.Count; i++)
         {
-            Item itemTemp = lstItems[i];
-            if (itemTemp == null)
+            Item item = lstItems[i];
+            if (item == null)
                 continue;
 
-            arrInventoryImages[i].sprite = itemTemp.itemInfo.image;
+            arrInventoryImages[i].sprite = item.itemInfo.image;
         }
     }
 
@@ -80,7 +80,7 @@ public class Inventory : MonoBehaviourPun
         {
             // The bar is set from the current gun's magazine size each frame, so changing weapons
             // rescales it.
-            ammoSlider.maxValue = ((GunInfo)(CurrentItem as Gun).itemInfo).nMagSize;
+            ammoSlider.maxValue = ((GunInfo)CurrentItem.itemInfo).nMagSize;
             ammoSlider.value = (CurrentItem as Gun).m_nBullets;
         }
     }
