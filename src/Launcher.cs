@@ -56,7 +56,7 @@ public class Launcher : MonoBehaviourPunCallbacks
         // Blank or whitespace-only names are rejected silently, without showing the loading menu.
         if (string.IsNullOrWhiteSpace(roomNameField.text)) 
             return;
-            PhotonNetwork.CreateRoom(roomNameField.text);
+        PhotonNetwork.CreateRoom(roomNameField.text);
         MenuManager.Instance.OpenMenu("loading_menu");
     }
 
@@ -131,7 +131,7 @@ public class Launcher : MonoBehaviourPunCallbacks
         foreach (Transform trans in roomListContent)
         {
             Destroy(trans.gameObject);
-        };
+        }
 
         foreach (RoomInfo info in roomList)
         {
