@@ -27,10 +27,10 @@ public class BouncyBullet : MonoBehaviour
         if (!m_bStarted)
             return;
 
-        RaycastHit[] hit = Physics.SphereCastAll(transform.position, 0.1f, transform.forward, fSpeed);
-        if (hit != null)
+        RaycastHit[] hits = Physics.SphereCastAll(transform.position, 0.1f, transform.forward, fSpeed);
+        if (hits != null)
         {
-            foreach (RaycastHit r in hit)
+            foreach (RaycastHit r in hits)
             {
                 IDamageable dmgable;
                 if (r.collider.TryGetComponent(out dmgable))

@@ -9,10 +9,10 @@ public class StarBullet : MonoBehaviour
 
     void FixedUpdate()
     {
-        RaycastHit[] hit = Physics.SphereCastAll(transform.position, fRadius, transform.forward, fSpeed * Time.deltaTime, touchMask);
-        if (hit.Length > 0)
+        RaycastHit[] hits = Physics.SphereCastAll(transform.position, fRadius, transform.forward, fSpeed * Time.deltaTime, touchMask);
+        if (hits.Length > 0)
         {
-            foreach (RaycastHit r in hit)
+            foreach (RaycastHit r in hits)
             {
                 IDamageable dmgable;
                 if (r.collider.TryGetComponent(out dmgable))
